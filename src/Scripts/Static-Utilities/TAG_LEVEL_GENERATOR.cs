@@ -17,7 +17,7 @@ public static class TAG_LEVEL_GENERATOR
         if (ALL_NUMBERS_EQUAL(trueNumbers)) { return GENERATE_LEVEL(length, minDepth, maxHeight); }
         if (generatedListInitiated)
         {
-            if (!generatedList.Any(p => p.SequenceEqual(trueNumbers))) { generatedList.Add(trueNumbers); }
+            if (!generatedList.Any(p => p.SequenceEqual(trueNumbers))) { generatedList.Add((int[])trueNumbers.Clone()); }
             else { return GENERATE_LEVEL(length, minDepth, maxHeight); }
         }
         int[] unsortedTrueNumbers = (int[])trueNumbers.Clone();
