@@ -10,7 +10,6 @@ namespace UnityEngine {
 
         public Coroutine StartCoroutine(IEnumerator routine) {
             Coroutine coroutine = new() { owner = this, routine = routine };
-            Engine.coroutines.Add(coroutine);
             coroutine.Step();
             return coroutine;
         }
@@ -32,7 +31,8 @@ namespace UnityEngine {
         }
 
         internal void Call(string method) {
-            GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
+            MethodInfo info = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            Engine.Catch(() => info?.Invoke(this, null) != null);
         }
 
         internal override Component Copy() {
@@ -50,13 +50,13 @@ namespace UnityEngine {
         internal long resumeFrame;
 
         internal void Step() {
-            if (done || owner.destroyed) {
-                done = true;
-                return;
+            Engine.coroutines.Remove(this);
+            done = done || owner.destroyed || !Engine.Catch(routine.MoveNext);
+            if (!done) {
+                resumeFrame = Engine.frame + 1;
+                resumeAt = routine.Current is WaitForSeconds wait ? Engine.clock + wait.seconds : 0;
+                Engine.coroutines.Add(this);
             }
-            done = !routine.MoveNext();
-            resumeFrame = Engine.frame + 1;
-            resumeAt = routine.Current is WaitForSeconds wait ? Engine.clock + wait.seconds : 0;
         }
     }
 
@@ -81,6 +81,15 @@ namespace UnityEngine {
             internal string method;
             internal double next;
             internal float rate;
+        }
+
+        internal static bool Catch(Func<bool> call) {
+            try {
+                return call();
+            } catch (Exception exception) {
+                Debug.LogError((exception as TargetInvocationException)?.InnerException ?? exception);
+                return false;
+            }
         }
 
         public static IEnumerable<GameObject> SceneObjects() {

@@ -97,6 +97,8 @@ namespace UnityEngine {
             return default;
         }
 
+        public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
+
         public T GetComponentInChildren<T>() {
             T found = GetComponent<T>();
             foreach (Transform child in transform) {
