@@ -1,11 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("ByName", "Tests")]
 
+public class ByName : ITestCollectionOrderer {
+    public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections) => collections.OrderBy(c => c.DisplayName);
+}
+
+[Collection("1 Rules")]
 public class RulesTests {
     public RulesTests() {
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;

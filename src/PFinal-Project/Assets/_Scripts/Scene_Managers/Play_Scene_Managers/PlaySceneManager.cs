@@ -806,8 +806,7 @@ public class PlaySceneManager : MonoBehaviour
                 JUST_UNLOCKED_SURVIVAL = true;
             }
 
-            if (UniversalData.AUTO_CONTINUE)
-                FindObjectOfType<LoadingSceneManager>().Transition("Main Menu Scene", "Fade 1");
+            FindObjectOfType<LoadingSceneManager>().Transition("Main Menu Scene", "Fade 1");
 
             UniversalData.SAVE_DATA();
         }
