@@ -33,6 +33,7 @@ public static class Game {
                 }
             }
         }
+        Engine.Frame(FrameLength);
     }
 
     public static string Run(string line) {
