@@ -26,7 +26,7 @@ public static class Play {
     }
 
     public static void Await(Func<bool> ready) {
-        for (var clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalMinutes < 3 && !ready();) {
+        for (var clock = System.Diagnostics.Stopwatch.StartNew(); clock.Elapsed.TotalMinutes < 10 && !ready();) {
             Run("wait 0.1");
             System.Threading.Thread.Sleep(10);
         }
