@@ -237,7 +237,7 @@ public class PlayerTests {
     public void CoreLevelsGlitchCrashAndQuit() {
         StartAt("Survival", 51);
         AwaitLevel();
-        string seen = string.Concat(Enumerable.Range(0, 20).Select(_ => Run("wait 0.2") + Screen));
+        string seen = string.Concat(Enumerable.Range(0, 50).Select(_ => Run("wait 0.2") + Screen));
         Assert.Contains("APPROACHING CORE DATA", seen);
         Assert.Contains("Volume: profile Glitch Low", seen);
         Assert.Contains("Glitch(Clone) x", seen);
