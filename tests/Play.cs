@@ -7,7 +7,8 @@ using UnityEngine;
 public static class Play {
     public static string Run(params string[] commands) => string.Concat(commands.Select(Game.Run));
     public static string Screen => Game.Show();
-    public static string Data => File.ReadAllText(Path.Combine(Application.persistentDataPath, "DATA"));
+    public static string DataPath => Path.Combine(Application.persistentDataPath, "DATA");
+    public static string Data => File.ReadAllText(DataPath);
 
     public static void Fresh() {
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
@@ -16,9 +17,8 @@ public static class Play {
     }
 
     public static void Edit(params string[] settings) {
-        string path = Path.Combine(Application.persistentDataPath, "DATA");
         Func<string, string> key = line => line.StartsWith("LevelInfo=") ? line.Split('_')[0] : line.Split('=')[0];
-        File.WriteAllLines(path, File.ReadAllLines(path).Select(line => settings.FirstOrDefault(s => key(s) == key(line)) ?? line));
+        File.WriteAllLines(DataPath, File.ReadAllLines(DataPath).Select(line => settings.FirstOrDefault(s => key(s) == key(line)) ?? line));
     }
 
     public static void StartAt(string mode, int level) {

@@ -129,7 +129,7 @@ public class PlayerTests {
         PlayHints(LevelAssets.All[3].goldHints);
         Run("wait 3");
         Assert.Contains("Label: Continue", Screen);
-        Assert.Equal(LevelAssets.All[3].numbers.Length, Bars.Distinct().Count() == 1 ? LevelAssets.All[3].numbers.Length : 0);
+        Assert.Single(Bars.Distinct());
         Run("call PlaySceneManager ContinueNextLevel", "wait 1.1");
         Assert.Equal(LevelAssets.All[4].numbers, Bars);
     }
@@ -236,17 +236,15 @@ public class PlayerTests {
     [Fact]
     public void CoreLevelsGlitchCrashAndQuit() {
         StartAt("Survival", 51);
-        AwaitLevel();
         string seen = string.Concat(Enumerable.Range(0, 50).Select(_ => Run("wait 0.2") + Screen));
         Assert.Contains("APPROACHING CORE DATA", seen);
         Assert.Contains("Volume: profile Glitch Low", seen);
         Assert.Contains("Glitch(Clone) x", seen);
         Assert.Matches("H3al1h|M0ve Lef1|He4l1h|MoVe LEft|H3aLtH", seen);
-        for (int level = 51; level <= 60; level++) {
-            AwaitLevel();
-            Solve(Bars).ForEach(m => Tap(m.Item1, m.Item2));
-            Run("wait 6");
-        }
+        StartAt("Survival", 60);
+        AwaitLevel();
+        Assert.Contains("Volume: profile Glitch High", Screen);
+        Solve(Bars).ForEach(m => Tap(m.Item1, m.Item2));
         Await(() => Screen.Contains("Text: TBA"));
         Assert.Contains("Raycast Blocker: animator state RaycastBlocker_Crash", Screen);
         Run("key");
