@@ -1,5 +1,6 @@
 // Stands in for Unity's player: loads the first scene, runs frames and turns typed commands into input, button calls and a printed screen.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -26,11 +27,8 @@ public static class Game {
         foreach (string setting in args.Where(a => a.Contains('='))) {
             string[] parts = setting.Split('=', 2);
             int dot = parts[0].LastIndexOf('.');
-            Type type = typeof(PlaySceneManager).Assembly.GetType(parts[0][..dot]);
-            foreach (GameObject gameObject in Engine.SceneObjects()) {
-                if (gameObject.GetComponent(type) is Component component) {
-                    Scenes.Set(component, parts[0][(dot + 1)..], parts[1]);
-                }
+            foreach (Component component in Components(parts[0][..dot])) {
+                Scenes.Set(component, parts[0][(dot + 1)..], parts[1]);
             }
         }
         Engine.Frame(FrameLength);
@@ -71,10 +69,9 @@ public static class Game {
 
     private static string Call(string target, string[] call) {
         string[] typeAndIndex = target.Split('#');
-        Type type = typeof(PlaySceneManager).Assembly.GetType(typeAndIndex[0]);
         int index = typeAndIndex.Length > 1 ? int.Parse(typeAndIndex[1]) : 0;
-        Component component = Engine.SceneObjects().Select(o => o.GetComponent(type)).Where(c => c != null).ElementAtOrDefault(index);
-        MethodInfo method = type?.GetMethod(call[0]);
+        Component component = Components(typeAndIndex[0]).ElementAtOrDefault(index);
+        MethodInfo method = component?.GetType().GetMethod(call[0]);
         if (component == null || method == null) {
             return $"No active {target} with a method {call[0]}";
         }
@@ -86,6 +83,11 @@ public static class Game {
             call.Length > 1 ? Scenes.To(call[1], p.ParameterType) :
             p.HasDefaultValue ? p.DefaultValue : Activator.CreateInstance(p.ParameterType)).ToArray());
         return "";
+    }
+
+    private static IEnumerable<Component> Components(string typeName) {
+        Type type = typeof(PlaySceneManager).Assembly.GetType(typeName);
+        return type == null ? new Component[0] : Engine.SceneObjects().Select(o => o.GetComponent(type)).Where(c => c != null);
     }
 
     public static string Show() {

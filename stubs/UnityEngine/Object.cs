@@ -88,15 +88,7 @@ namespace UnityEngine {
             return component;
         }
 
-        public T GetComponent<T>() {
-            foreach (Component component in components) {
-                if (component is T found) {
-                    return found;
-                }
-            }
-            return default;
-        }
-
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
 
         public T GetComponentInChildren<T>() {
