@@ -42,6 +42,7 @@ public class PlayerTests {
         Assert.Contains("Auto Continue: Off", Screen);
         Assert.Contains("Title Size: Large", Screen);
         Assert.Contains("T: Totally (size 250, y 500)", Screen);
+        Assert.Contains("A: Average (size 250, y 250)", Screen);
         Run("call MainMenuSceneManager TitleSize");
         Game.Start();
         Run("wait 0.1");

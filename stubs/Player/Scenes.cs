@@ -85,6 +85,7 @@ public static class Scenes {
             "loadingEndlessMode", Lines("LOADING", "Entering Endless Mode..."), "quitGame", Lines("QUIT", "Leaving so soon?"),
             "loadingStoryMode_2", Lines("LOADING", "Story Mode..."), "loadingSurvivalMode_2", Lines("LOADING", "Survival Mode..."),
             "loadingEndlessMode_2", Lines("LOADING", "Endless Mode..."), "quitGame_2", Lines("QUIT", "You cannot leave now."));
+        title.GetChild(1).localPosition = new Vector3(0, 250, 0);
 
         GameObject panel = Make("Endless Panel", canvas, typeof(EndlessLoadSceneManager), typeof(EndlessSliderScript));
         Set(panel.GetComponent<EndlessLoadSceneManager>(), "numberButton", endlessNumberButton);
