@@ -22,8 +22,7 @@ public class RulesTests {
     [Fact]
     public void LoadWithoutSaveWritesDefaults() {
         UniversalData.LOAD_DATA();
-        string data = File.ReadAllText(Application.persistentDataPath + "/DATA");
-        Assert.Contains("SUPPORT_TOKENS=3", data);
+        Assert.Contains("SUPPORT_TOKENS=3", Play.Data);
         Assert.Equal(3, UniversalData.SUPPORT_TOKENS);
         Assert.Equal("TotallyAverageGame", "T" + UniversalData.T + "A" + UniversalData.A + "G" + UniversalData.G);
         Assert.Equal(Enumerable.Range(1, 50), UniversalData.LEVEL_PROGRESSES.Keys);

@@ -92,8 +92,8 @@ public static class Game {
 
     public static string Show() {
         StringBuilder screen = new("Scene: " + SceneManager.GetActiveScene().name + "\n");
-        var clones = Engine.SceneObjects().Where(o => o.name.EndsWith("(Clone)")).GroupBy(o => o.name);
-        foreach (GameObject gameObject in Engine.SceneObjects()) {
+        IEnumerable<GameObject> objects = Engine.SceneObjects();
+        foreach (GameObject gameObject in objects) {
             string shown = string.Join(", ", new[] {
                 gameObject.GetComponent<TextMeshProUGUI>() is { enabled: true } text ? text.text.Replace("\n", " / ") + (text.fontSize != 36 ? $" (size {text.fontSize}, y {text.transform.localPosition.y})" : "") : null,
                 gameObject.GetComponent<Slider>() is Slider slider ? "value " + slider.value : null,
@@ -112,7 +112,7 @@ public static class Game {
         if (UnityEngine.Object.FindObjectOfType<EndlessLoadSceneManager>() != null && EndlessLoadSceneManager.ENDLESS_INFO is EndlessInfo info) {
             screen.AppendLine($"Endless: length {info.levelMinLength}-{info.levelMaxLength}, max height {info.levelMaxHeight}, min depth {info.levelMinDepth}");
         }
-        foreach (var group in clones) {
+        foreach (var group in objects.Where(o => o.name.EndsWith("(Clone)")).GroupBy(o => o.name)) {
             screen.AppendLine($"{group.Key} x{group.Count()}");
         }
         return screen.ToString();

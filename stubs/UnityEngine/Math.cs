@@ -19,10 +19,7 @@ namespace UnityEngine {
         public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
         public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
 
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) {
-            t = Mathf.Clamp01(t);
-            return new(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        }
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => new(Mathf.Lerp(a.x, b.x, t), Mathf.Lerp(a.y, b.y, t));
     }
 
     public struct Vector3 {
@@ -42,10 +39,7 @@ namespace UnityEngine {
         public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new(a.x * d, a.y * d, a.z * d);
 
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) {
-            t = Mathf.Clamp01(t);
-            return new(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
-        }
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => new(Mathf.Lerp(a.x, b.x, t), Mathf.Lerp(a.y, b.y, t), Mathf.Lerp(a.z, b.z, t));
     }
 
     public struct Quaternion {
@@ -64,10 +58,7 @@ namespace UnityEngine {
 
         public static Color white => new(1, 1, 1);
 
-        public static Color Lerp(Color x, Color y, float t) {
-            t = Mathf.Clamp01(t);
-            return new(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
+        public static Color Lerp(Color x, Color y, float t) => new(Mathf.Lerp(x.r, y.r, t), Mathf.Lerp(x.g, y.g, t), Mathf.Lerp(x.b, y.b, t), Mathf.Lerp(x.a, y.a, t));
     }
 
     public struct Rect {
