@@ -151,6 +151,8 @@ public class PlayerTests {
         Run("call PlaySceneManager Replay", "wait 1.1");
         Assert.Equal(0, Moves);
         Assert.Equal(LevelAssets.All[8].numbers, Bars);
+        PlayHints(LevelAssets.All[8].goldHints);
+        Assert.Contains("SUPPORT_TOKENS=2", Data);
     }
 
     [Fact]
@@ -216,7 +218,11 @@ public class PlayerTests {
             while (Screen.Contains("Move Left: ") && !Screen.Contains("Move Left: 0")) {
                 int[] bars = Bars;
                 var move = Enumerable.Range(0, bars.Length).SelectMany(i => Enumerable.Range(i + 1, bars.Length - i - 1).Select(j => (i, j)))
-                    .First(m => bars[m.i] != bars[m.j] && After(bars, m.i, m.j).Distinct().Count() > 1);
+                    .FirstOrDefault(m => bars[m.i] != bars[m.j] && After(bars, m.i, m.j).Distinct().Count() > 1);
+                if (move == default) {
+                    Run("call PlaySceneManager Replay");
+                    break;
+                }
                 Tap(move.i, move.j);
             }
             Run("wait 1.2");

@@ -65,5 +65,8 @@ public class RulesTests {
             Assert.All(level.array, n => Assert.InRange(n, 0, 4));
         }
         Assert.Equal(40, levels.Select(l => string.Join(",", l.array)).Distinct().Count());
+        var deep = Enumerable.Range(0, 20).Select(_ => TAG_LEVEL_GENERATOR.GENERATE_LEVEL(5, 4, 20)).ToList();
+        Assert.All(deep, l => Assert.InRange(l.hints.Count, 0, l.depth));
+        Assert.Contains(deep, l => l.hints.Count > 2);
     }
 }

@@ -1,17 +1,19 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Linq;
 
 public static class TAG_LEVEL_GENERATOR
 {
-    private static List<int[]> generatedList;
+    private static ConcurrentBag<int[]> generatedList;
+    [ThreadStatic] private static System.Random rng;
     private static bool generatedListInitiated;
 
     public static SurvivalLevelInfo GENERATE_LEVEL(int length, int minDepth = 0, int maxHeight = 10)
     {
         int[] trueNumbers = new int[length];
-        System.Random rng = new System.Random();
+        rng ??= new System.Random();
         for (int i = 0; i < length; i++) { trueNumbers[i] = rng.Next(maxHeight + 1); }
 
         if (ALL_NUMBERS_EQUAL(trueNumbers)) { return GENERATE_LEVEL(length, minDepth, maxHeight); }
@@ -65,7 +67,7 @@ public static class TAG_LEVEL_GENERATOR
                                     {
                                         if (depth < minDepth) { return GENERATE_LEVEL(length, minDepth, maxHeight); }
 
-                                        int searchFromDepth = depth;
+                                        int searchFromDepth = depth - 1;
                                         int[] nextSearchingPosition = searching;
 
                                         List<int[]> finalList = new List<int[]>();
@@ -81,11 +83,10 @@ public static class TAG_LEVEL_GENERATOR
                                                     if (level.Item3.Any(p => p.SequenceEqual(nextSearchingPosition)))
                                                     {
                                                         nextSearchingPosition = level.Item2;
+                                                        finalList.Add(level.Item2);
+                                                        break;
                                                     }
                                                 }
-
-                                                finalList.Add(level.Item2);
-                                                break;
                                             }
                                         }
                                         finalList.Reverse();
@@ -150,7 +151,7 @@ public static class TAG_LEVEL_GENERATOR
 
     public static void INIT_GENERATED_LIST(bool status)
     {
-        if (status) { generatedList = new List<int[]>(); }
+        if (status) { generatedList = new ConcurrentBag<int[]>(); }
         generatedListInitiated = status;
     }
 }

@@ -61,7 +61,7 @@ public static class UniversalData
             file.WriteLine("HIGHEST_SURVIVAL_LEVEL=" + HIGHEST_SURVIVAL_LEVEL);
             file.WriteLine("UNLOCKED_SURVIVAL=" + BoolToString(UNLOCKED_SURVIVAL));
             file.WriteLine("ACCESSED_CORE=" + BoolToString(ACCESSED_CORE));
-            file.WriteLine("SUPPORT_TOKENS=" + 3);
+            file.WriteLine("SUPPORT_TOKENS=" + SUPPORT_TOKENS);
             file.WriteLine("T=" + T);
             file.WriteLine("A=" + A);
             file.WriteLine("G=" + G);

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Threading.Tasks;
 
 using UnityEngine;
@@ -69,7 +70,7 @@ public class PlaySceneManager : MonoBehaviour
     private List<NumberButtonScript> allButtons = new();
 
     private SurvivalLevelInfo currentPlayingSurvivalLevel;
-    private Queue<SurvivalLevelInfo> generatedLevels = new();
+    private ConcurrentQueue<SurvivalLevelInfo> generatedLevels = new();
     private int currentLevel;
     private int currentSurvivalLevel;
 
@@ -399,7 +400,7 @@ public class PlaySceneManager : MonoBehaviour
             Debug.Log("LOADING NEXT LEVEL");
             while (!generatedLevels.TryPeek(out currentPlayingSurvivalLevel))
                 yield return null;
-            currentPlayingSurvivalLevel = generatedLevels.Dequeue();
+            generatedLevels.TryDequeue(out currentPlayingSurvivalLevel);
             StartCoroutine(GenerateGame_Survival());
 
             while (!survivallevelCompleted)
