@@ -93,7 +93,7 @@ public class PlaySceneManager : MonoBehaviour
     private int combo;
 
     private System.Random rand;
-    private bool survivallevelCompleted = false;
+    private bool survivalLevelCompleted = false;
 
     // Continue the Health bar coroutine
     private bool completeLoop = false;
@@ -359,13 +359,13 @@ public class PlaySceneManager : MonoBehaviour
     IEnumerator LoadGame_Survival()
     {
         TAG_LEVEL_GENERATOR.INIT_GENERATED_LIST(true);
-        Task.Run(() => PreGeneratingSurvialLevels());
+        Task.Run(() => PreGeneratingSurvivalLevels());
 
         healthCountDisplay.text = "Health: " + (healthCount = 3).ToString();
         var index = DEBUG_MODE ? startAtLevel : 1;
         for (int i = index; i <= 60; i++)
         {
-            survivallevelCompleted = false;
+            survivalLevelCompleted = false;
             completeLoop = false;
 
             currentSurvivalLevel = i;
@@ -403,7 +403,7 @@ public class PlaySceneManager : MonoBehaviour
             generatedLevels.TryDequeue(out currentPlayingSurvivalLevel);
             StartCoroutine(GenerateGame_Survival());
 
-            while (!survivallevelCompleted)
+            while (!survivalLevelCompleted)
                 yield return null;
 
             StartCoroutine(LevelClearedSurvival());
@@ -476,12 +476,12 @@ public class PlaySceneManager : MonoBehaviour
         completeLoop = true;
     }
 
-    void PreGeneratingSurvialLevels()
+    void PreGeneratingSurvivalLevels()
     {
         var index = DEBUG_MODE ? startAtLevel : 1;
         for (int i = index; i <= 60; i++)
         {
-            var depth =
+            var length =
                 i is > 0 and <= 10 ? 3 :
                 i is > 10 and <= 20 ? 4 :
                 i is > 20 and <= 30 ? 5 :
@@ -490,7 +490,7 @@ public class PlaySceneManager : MonoBehaviour
                 i is > 45 and <= 50 ? 8 :
                 i is > 50 and <= 60 ? rand.Next(3, 8) : 3;
 
-            var numOfColour =
+            var minDepth =
                 i is > 0 and <= 4 ? 1 :
                 i is > 4 and <= 7 ? 2 :
                 i is > 7 and <= 10 ? 3 :
@@ -517,8 +517,8 @@ public class PlaySceneManager : MonoBehaviour
                 i is > 35 and <= 50 ? 20 :
                 i is > 50 and <= 60 ? 30 : 10;
 
-            generatedLevels.Enqueue(TAG_LEVEL_GENERATOR.GENERATE_LEVEL(depth, numOfColour, maxHeight));
-            Debug.Log($"Generated Level " + i);
+            generatedLevels.Enqueue(TAG_LEVEL_GENERATOR.GENERATE_LEVEL(length, minDepth, maxHeight));
+            Debug.Log("Generated Level " + i);
         }
     }
 
@@ -741,7 +741,7 @@ public class PlaySceneManager : MonoBehaviour
 
                     startHint = false;
                     stopHint = false;
-                    survivallevelCompleted = true;
+                    survivalLevelCompleted = true;
                     break;
                 }
         }
