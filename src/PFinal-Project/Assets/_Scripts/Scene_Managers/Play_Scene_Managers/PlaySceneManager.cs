@@ -421,7 +421,7 @@ public class PlaySceneManager : MonoBehaviour
 
     IEnumerator HealthBar()
     {
-        var temp = healthCharge;
+        var shownCharge = healthCharge;
         healthCharge += moveCount;
         healthCharge += combo < 3 ? 0 : 1;
 
@@ -454,22 +454,22 @@ public class PlaySceneManager : MonoBehaviour
             yield return new WaitForSeconds(.5f);
         }
 
-        while (temp != healthCharge)
+        while (shownCharge != healthCharge)
         {
-            if (temp == 7)
+            if (shownCharge == 7)
             {
                 healthBarCharge.GetComponent<Image>().sprite = healthBarSprites[8];
                 yield return new WaitForSeconds(.5f);
-                temp = 0;
+                shownCharge = 0;
                 Heal();
                 healthBarCharge.GetComponent<Image>().sprite = healthBarSprites[0];
                 yield return new WaitForSeconds(.5f);
             }
             else
             {
-                temp++;
+                shownCharge++;
                 moveCountDisplay.text = "Move Left: " + ((moveCount <= 0) ? 0 : --moveCount).ToString();
-                healthBarCharge.GetComponent<Image>().sprite = healthBarSprites[temp];
+                healthBarCharge.GetComponent<Image>().sprite = healthBarSprites[shownCharge];
                 yield return new WaitForSeconds(.5f);
             }
         }
