@@ -25,14 +25,14 @@ public static class TAG_LEVEL_GENERATOR
         int[] unsortedTrueNumbers = (int[])trueNumbers.Clone();
         Array.Sort(trueNumbers);
 
-        List<int[]> L1 = new List<int[]>();
-        List<int[]> L2 = new List<int[]>();
-        List<int[]> L_used = new List<int[]>();
+        List<int[]> searchingList = new List<int[]>();
+        List<int[]> nextSearchingList = new List<int[]>();
+        List<int[]> reachedList = new List<int[]>();
         List<(int, int[], List<int[]>)> allLevels = new List<(int, int[], List<int[]>)>();
         List<(int, int)> hints = new List<(int, int)>();
         int depth = 0;
 
-        int avg = (int)Math.Ceiling((float)trueNumbers.Sum() / (float)trueNumbers.Length);
+        int avg = (int)Math.Ceiling((float)trueNumbers.Sum() / trueNumbers.Length);
 
         bool isAvgCeiled = false;
         int sumFraction = 0;
@@ -40,11 +40,11 @@ public static class TAG_LEVEL_GENERATOR
         if (sumFraction == 0) { isAvgCeiled = true; }
         else { isAvgCeiled = false; }
 
-        L1.Add((int[])trueNumbers.Clone());
+        searchingList.Add((int[])trueNumbers.Clone());
         while (!ALL_NUMBERS_EQUAL(trueNumbers))
         {
             depth++;
-            foreach (var searching in L1)
+            foreach (var searching in searchingList)
             {
                 for (int i = 0; i < trueNumbers.Length; i++)
                 {
@@ -58,7 +58,7 @@ public static class TAG_LEVEL_GENERATOR
                             testingNumbers[j] = sameHeight;
                             Array.Sort(testingNumbers);
 
-                            int testAvg = (int)Math.Ceiling((float)testingNumbers.Sum() / (float)testingNumbers.Length);
+                            int testAvg = (int)Math.Ceiling((float)testingNumbers.Sum() / testingNumbers.Length);
                             if (trueNumbers.Length <= 3 || isAvgCeiled || testAvg <= avg)
                             {
                                 if (trueNumbers.Length <= 3 || !isAvgCeiled || testAvg <= avg + 1)
@@ -94,20 +94,20 @@ public static class TAG_LEVEL_GENERATOR
 
                                         return new SurvivalLevelInfo(unsortedTrueNumbers, depth, maxHeight, hints);
                                     }
-                                    else { if (!L_used.Any(p => p.SequenceEqual(testingNumbers))) { L_used.Add(testingNumbers); } continue; }
+                                    else { if (!reachedList.Any(p => p.SequenceEqual(testingNumbers))) { reachedList.Add(testingNumbers); } continue; }
                                 }
                             }
                         }
                     }
                 }
 
-                allLevels.Add((depth, searching, new List<int[]>(L_used)));
-                foreach (var indv in L_used) { if (!L2.Any(p => p.SequenceEqual(indv))) { L2.Add(indv); } }
-                L_used.Clear();
+                allLevels.Add((depth, searching, new List<int[]>(reachedList)));
+                foreach (var reached in reachedList) { if (!nextSearchingList.Any(p => p.SequenceEqual(reached))) { nextSearchingList.Add(reached); } }
+                reachedList.Clear();
             }
 
-            L1 = new List<int[]>(L2);
-            L2.Clear();
+            searchingList = new List<int[]>(nextSearchingList);
+            nextSearchingList.Clear();
         }
 
         return null;
@@ -121,10 +121,7 @@ public static class TAG_LEVEL_GENERATOR
 
     private static List<(int, int)> EXTRACT_HINT(List<int[]> outputList)
     {
-        System.Random rnd = new System.Random();
-        int[] initialPyramid = outputList[0].OrderBy(x => rnd.Next()).ToArray();
-
-        int arrayLength = initialPyramid.Length;
+        int arrayLength = outputList[0].Length;
         List<(int, int)> tuples = new List<(int, int)>();
 
         for (int i = 1; i < outputList.Count; i++)
