@@ -20,8 +20,7 @@ public class PlaySceneBackgroundManager : MonoBehaviour
 
         for (int i = 0; i < count; i++)
         {
-            GameObject obj = Instantiate(backgroundText, backgroundTextParent);
-            EnqueuePlus(obj);
+            EnqueuePlus(Instantiate(backgroundText, backgroundTextParent));
         }
     }
 
@@ -51,7 +50,7 @@ public class PlaySceneBackgroundManager : MonoBehaviour
         spawnedText.GetComponent<RectTransform>().localScale = Vector3.one * Random.Range(.5f, 2f);
 
         TextMeshProUGUI thisText = spawnedText.GetComponent<TextMeshProUGUI>();
-        thisText.text = texts[Mathf.FloorToInt(Random.Range(0, texts.Count))];
+        thisText.text = texts[Random.Range(0, texts.Count)];
 
         thisText.color = new Color(thisText.color.r, thisText.color.g, thisText.color.b, Random.Range(.1f, .5f));
 

@@ -70,7 +70,6 @@ namespace UnityEngine {
         public static float Clamp01(float t) => t < 0 ? 0 : t > 1 ? 1 : t;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static int CeilToInt(float f) => (int)System.Math.Ceiling(f);
-        public static int FloorToInt(float f) => (int)System.Math.Floor(f);
     }
 
     public static class Random {
