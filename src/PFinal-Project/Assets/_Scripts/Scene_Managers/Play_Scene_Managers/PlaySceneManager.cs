@@ -398,9 +398,8 @@ public class PlaySceneManager : MonoBehaviour
             }
 
             Debug.Log("LOADING NEXT LEVEL");
-            while (!generatedLevels.TryPeek(out currentPlayingSurvivalLevel))
+            while (!generatedLevels.TryDequeue(out currentPlayingSurvivalLevel))
                 yield return null;
-            generatedLevels.TryDequeue(out currentPlayingSurvivalLevel);
             StartCoroutine(GenerateGame_Survival());
 
             while (!survivalLevelCompleted)
